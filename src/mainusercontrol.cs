@@ -1142,6 +1142,7 @@ namespace TankerTrain
             }
 	        catch(Exception ex)
             {
+		        stream.Close();
 		        szActionDescription = szActionDescription + "Error reading \"" + szFileName + "\":\n" + ex.Message + "\n";
 		        adventure_over();
 		        return false;
