@@ -557,10 +557,10 @@ namespace TankerTrain
 
             // Counts carried objects. Taking is refused once more than 6 are held, so at most 7
             // can be carried.
-            int armSwaps = 0;
+            int heldCount = 0;
 	        for( int i = 1; i < ob.Length; i++ )
-                    if( ob[i].room == 15 ) armSwaps++;	// count how many I have
-	        if( armSwaps > 6 )
+                    if( ob[i].room == 15 ) heldCount++;	// count how many I have
+	        if( heldCount > 6 )
 			    { szActionDescription += "You are currently holding too much. Try: TAKE INVENTORY\n"; return; }
 
 	        int o = MapNounToObject( noun, cp );
