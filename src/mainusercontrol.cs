@@ -183,16 +183,16 @@ namespace TankerTrain
             // Called after every command, so the room text always matches cp and the object rooms.
             szRoomDescription = p[cp].name + ".";
 
-            bool returnedOne = false;
+            bool foundOne = false;
             int seqlen = 0;
             for (int i = 1; i < ob.Length; i++)
             {
                 if (ob[i].room == cp)
                 {
-                    if (!returnedOne)
+                    if (!foundOne)
                     {
                         szRoomDescription += "  Visible items:\n\n";
-                        returnedOne = true;
+                        foundOne = true;
                     }
                     // Wraps the list before it passes 77 characters. Each entry adds its name plus
                     // 3 for ".  ".
@@ -205,15 +205,15 @@ namespace TankerTrain
                     seqlen += ob[i].name.Length + 3;
                 }
             }
-            returnedOne = false;
+            foundOne = false;
             for (int i = 0; i <= 5; i++)
             {
                 if (p[cp].exit[i] != 0)
                 {
-                    if (!returnedOne)
+                    if (!foundOne)
                     {
                         szRoomDescription += "\n\nObvious exits:";
-                        returnedOne = true;
+                        foundOne = true;
                     }
                     szRoomDescription = szRoomDescription + " " + direction[i];
                 }
@@ -580,7 +580,7 @@ namespace TankerTrain
         private void verb_inventory()
         {
 	        szActionDescription += "You are currently holding the following:\n";
-	        bool empty = false;
+	        bool foundOne = false;
             int seqlen = 0;
 
 	        // Starts at 0 rather than 1. ob[0] never reaches room 15, so it is never listed.
@@ -588,8 +588,7 @@ namespace TankerTrain
 	        {
 		        if( ob[i].room == 15 )
 		        {
-			        // Despite its name, this flag is true once something is found.
-			        empty = true;
+			        foundOne = true;
 			        if( ob[i].name.Length + seqlen > 77 )
 			        {
 				        szActionDescription += "\n";
@@ -599,7 +598,7 @@ namespace TankerTrain
 			        seqlen = seqlen + ob[i].name.Length + 3;
 		        }
 	        }
-	        if( !empty ) szActionDescription += "Nothing at all";
+	        if( !foundOne ) szActionDescription += "Nothing at all";
 	        szActionDescription += "\n";
 	        if( rubbedAshes )
 		        szActionDescription += "(Your hands are rough and sooty.)\n";
