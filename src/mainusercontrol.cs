@@ -184,7 +184,7 @@ namespace TankerTrain
             szRoomDescription = p[cp].name + ".";
 
             bool foundOne = false;
-            int seqlen = 0;
+            int lineLength = 0;
             for (int i = 1; i < ob.Length; i++)
             {
                 if (ob[i].room == cp)
@@ -196,13 +196,13 @@ namespace TankerTrain
                     }
                     // Wraps the list before it passes 77 characters. Each entry adds its name plus
                     // 3 for ".  ".
-                    if (ob[i].name.Length + seqlen > 77)
+                    if (ob[i].name.Length + lineLength > 77)
                     {
                         szRoomDescription += "\n";
-                        seqlen = 0;
+                        lineLength = 0;
                     }
                     szRoomDescription = szRoomDescription + ob[i].name + ".  ";
-                    seqlen += ob[i].name.Length + 3;
+                    lineLength += ob[i].name.Length + 3;
                 }
             }
             foundOne = false;
@@ -581,7 +581,7 @@ namespace TankerTrain
         {
 	        szActionDescription += "You are currently holding the following:\n";
 	        bool foundOne = false;
-            int seqlen = 0;
+            int lineLength = 0;
 
 	        // Starts at 0 rather than 1. ob[0] never reaches room 15, so it is never listed.
 	        for( int i = 0; i < ob.Length; i++ )
@@ -589,13 +589,13 @@ namespace TankerTrain
 		        if( ob[i].room == 15 )
 		        {
 			        foundOne = true;
-			        if( ob[i].name.Length + seqlen > 77 )
+			        if( ob[i].name.Length + lineLength > 77 )
 			        {
 				        szActionDescription += "\n";
-				        seqlen = 0;
+				        lineLength = 0;
 			        }
 			        szActionDescription = szActionDescription + ob[i].name + ".  ";
-			        seqlen = seqlen + ob[i].name.Length + 3;
+			        lineLength = lineLength + ob[i].name.Length + 3;
 		        }
 	        }
 	        if( !foundOne ) szActionDescription += "Nothing at all";
