@@ -173,7 +173,7 @@ namespace TankerTrain
             turnedValve = false;
             rubbedAshes = false;
             // 90 turns in all. The "Final countdown" message starts once 20 or fewer turns remain.
-            turnsRemaining = ( 30 + 20 + 20 ) + 20;
+            turnsRemaining = 90;
         }
 
         private void show_room()
@@ -363,7 +363,7 @@ namespace TankerTrain
 		        turnsRemaining--;
 		        // With 90 starting turns, the message first shows "20 seconds remain" on the 70th
 		        // recognised command.
-		        if( turnsRemaining < 20 + 1 )
+		        if( turnsRemaining <= 20 )
                 {
 			        szActionDescription = szActionDescription + "Final countdown!  " + turnsRemaining + " seconds remain.\n";
 			        if( turnsRemaining == 0 )
